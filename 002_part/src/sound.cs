@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Media;
+
+namespace pENGuin
+{
+    class Sound
+    {
+        static IDictionary SoundPaths = new Dictionary<string, string>();
+
+        public static void Register(string SoundName, string Path) { if (!SoundPaths.Contains(SoundName)) { SoundPaths[SoundName] = Path; } }
+        public static void Play(string SoundName) { if (SoundPaths.Contains(SoundName)) { if (File.Exists(SoundPaths[SoundName].ToString())) { SoundPlayer SOUND = new SoundPlayer(SoundPaths[SoundName].ToString()); SOUND.Play(); } } }
+    }
+}
