@@ -44,7 +44,7 @@ namespace pENGuin
                     if (Line.StartsWith("_GOTO")) { I = int.Parse(Line.Substring(6)) - 2; continue; }
                     if (Line == "_EXIT") { Environment.Exit(0); }
                     if (Line == "_CLEAR") { Console.Clear(); continue; }
-                    if (Line.StartsWith("_REGSOUND")) { var LineSplit = Line.Split(); var SoundName = LineSplit[1]; var I2 = -1; var SoundPath = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..\\src\\sounds\\")); foreach (string _Line in LineSplit) { I2 += 1; if (I2 >= 2) { SoundPath += _Line; } } Sound.Register(SoundName, SoundPath); continue; }
+                    if (Line.StartsWith("_REGSOUND")) { var LineSplit = Line.Split(); var SoundName = LineSplit[1]; var I2 = -1; var SoundPath = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../src/sounds/")); foreach (string _Line in LineSplit) { I2 += 1; if (I2 >= 2) { SoundPath += (I2 > 2 ? " " : "") + _Line; } } Sound.Register(SoundName, SoundPath); continue; }
                     if (Line.StartsWith("_PLAYSOUND")) { Sound.Play(Line.Split()[1]); continue; }
 
                     if (Line == ("_IGNORE")) { continue; }
