@@ -9,11 +9,11 @@ namespace Tests
         static readonly string Penguin = Root + "002_part/bin/pENGuin.exe";
         const string Banner = "The game has ended. Press any button to exit.";
 
-        static string Game(string Lines)
+        static string Game(string Lines, string Exe = null)
         {
             var GamePath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "game.txt");
             File.WriteAllText(GamePath, Lines);
-            return $"mono '{Penguin}' '{GamePath}'";
+            return $"mono '{Exe ?? Penguin}' '{GamePath}'";
         }
 
         // Runs a command in a terminal, types the keys, and types one more key once Ready holds.
@@ -88,7 +88,7 @@ namespace Tests
                 Wav.Write("RIFF"u8); Wav.Write(36 + Data.Length); Wav.Write("WAVEfmt "u8); Wav.Write(16); Wav.Write((short)1); Wav.Write((short)1);
                 Wav.Write(8000); Wav.Write(16000); Wav.Write((short)2); Wav.Write((short)16); Wav.Write("data"u8); Wav.Write(Data.Length); Wav.Write(Data);
             }
-            var Command = Game("_REGSOUND beep beep one.wav\n_PLAYSOUND never\n_PLAYSOUND beep\n").Replace(Penguin, Folder + "/bin/pENGuin.exe");
+            var Command = Game("_REGSOUND beep beep one.wav\n_PLAYSOUND never\n_PLAYSOUND beep\n", Folder + "/bin/pENGuin.exe");
             // ALSA's file plugin keeps the last half second of the one second sound until the device closes at exit.
             Run(Command, "", () => File.Exists(Raw) && new FileInfo(Raw).Length >= Data.Length / 2, Folder);
             Assert.Equal(Data, File.ReadAllBytes(Raw));
