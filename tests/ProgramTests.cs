@@ -68,7 +68,7 @@ namespace Tests
         [Fact]
         public void DefinesAreTakenAndNotShown()
         {
-            var Output = Run(Game("_DEFINE STRING Name Pen Guin\n_DEFINE INT Age 3\n_DEFINE BOOL Cold true\nshown\n"), "k");
+            var Output = Run(Game("_DEFINE STRING Name Pen Guin\n_DEFINE INT Age 3\n_DEFINE BOOL Cold true\n_WAIT KEY_Y N\n_IF LASTKEY Y _GOTO 1\nshown\n"), "ynk");
             Assert.DoesNotContain("_DEFINE", Output);
             Assert.Matches("shown\r\n[\\s\\S]*" + Banner, Output);
         }

@@ -74,9 +74,9 @@ namespace pENGuin
                     {
                         var LineSplit = Line.Split();
 
-                        if (LineSplit[1] == "STRING") { string Content = ""; int DefineIndex = 0; foreach (string _Line in LineSplit) { if (DefineIndex < 3) { DefineIndex++; } else { Content += _Line + " "; } } GLOBAL_DICT_GameStrings.Add(LineSplit[2], Content); }
-                        if (LineSplit[1] == "INT") { GLOBAL_DICT_GameInts.Add(LineSplit[2], int.Parse(LineSplit[3])); }
-                        if (LineSplit[1] == "BOOL") { GLOBAL_DICT_GameBools.Add(LineSplit[2], bool.Parse(LineSplit[3])); }
+                        if (LineSplit[1] == "STRING") { string Content = ""; int DefineIndex = 0; foreach (string _Line in LineSplit) { if (DefineIndex < 3) { DefineIndex++; } else { Content += _Line + " "; } } GLOBAL_DICT_GameStrings[LineSplit[2]] = Content; }
+                        if (LineSplit[1] == "INT") { GLOBAL_DICT_GameInts[LineSplit[2]] = int.Parse(LineSplit[3]); }
+                        if (LineSplit[1] == "BOOL") { GLOBAL_DICT_GameBools[LineSplit[2]] = bool.Parse(LineSplit[3]); }
                         continue;
                     }
                     // else
