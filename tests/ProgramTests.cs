@@ -6,7 +6,7 @@ namespace Tests
     public class ProgramTests
     {
         static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../"));
-        static readonly string Penguin = Root + "002_part/bin/pENGuin.exe";
+        static readonly string Penguin = Root + "pENGuin/bin/pENGuin.exe";
         const string Banner = "The game has ended. Press any button to exit.";
 
         static string Game(string Lines, string Exe = null)
@@ -97,7 +97,7 @@ namespace Tests
         [Fact]
         public void DevelopmentTestServerStartsTheServer()
         {
-            var Server = Root + "001_DevelopmentTestServer/src/DevelopmentTestServer/bin/Debug/net48/DevelopmentTestServer.exe";
+            var Server = Root + "DevelopmentTestServer/src/DevelopmentTestServer/bin/Debug/net48/DevelopmentTestServer.exe";
             Assert.Contains("Player.IO development server stand-in started with debugging.", Run($"mono '{Server}'"));
         }
     }
