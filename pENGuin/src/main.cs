@@ -40,11 +40,11 @@ namespace pENGuin
                 {
                     string Line = GLOBAL_GameLines[I];
 
-                    if (Line.StartsWith("_IF")) { if (Line.StartsWith("_IF LASTKEY")) { var LineSplit = Line.Split(); if (LineSplit[2] == LastKeyPressed) { Line = ""; int LoopIndex = 0; foreach (string L in LineSplit) { if (LoopIndex < 3) { LoopIndex++; continue; } Line += L + " "; } Line = Line.Substring(0, Line.Length - 1); } else { Line = ""; } } }
+                    if (Line.StartsWith("_IF")) { if (Line.StartsWith("_IF LASTKEY")) { var LineSplit = Line.Split(); if (LineSplit[2] == LastKeyPressed) { Line = ""; int LoopIndex = 0; foreach (string Word in LineSplit) { if (LoopIndex < 3) { LoopIndex++; continue; } Line += Word + " "; } Line = Line.Substring(0, Line.Length - 1); } else { Line = ""; } } }
                     if (Line.StartsWith("_GOTO")) { I = int.Parse(Line.Substring(6)) - 2; continue; }
                     if (Line == "_EXIT") { Environment.Exit(0); }
                     if (Line == "_CLEAR") { Console.Clear(); continue; }
-                    if (Line.StartsWith("_REGSOUND")) { var LineSplit = Line.Split(); var SoundName = LineSplit[1]; var I2 = -1; var SoundPath = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../src/sounds/")); foreach (string _Line in LineSplit) { I2 += 1; if (I2 >= 2) { SoundPath += (I2 > 2 ? " " : "") + _Line; } } Sound.Register(SoundName, SoundPath); continue; }
+                    if (Line.StartsWith("_REGSOUND")) { var LineSplit = Line.Split(); var SoundName = LineSplit[1]; var WordIndex = -1; var SoundPath = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../src/sounds/")); foreach (string Word in LineSplit) { WordIndex += 1; if (WordIndex >= 2) { SoundPath += (WordIndex > 2 ? " " : "") + Word; } } Sound.Register(SoundName, SoundPath); continue; }
                     if (Line.StartsWith("_PLAYSOUND")) { Sound.Play(Line.Split()[1]); continue; }
 
                     if (Line == ("_IGNORE")) { continue; }
@@ -74,7 +74,7 @@ namespace pENGuin
                     {
                         var LineSplit = Line.Split();
 
-                        if (LineSplit[1] == "STRING") { string Content = ""; int DefineIndex = 0; foreach (string _Line in LineSplit) { if (DefineIndex < 3) { DefineIndex++; } else { Content += _Line + " "; } } GLOBAL_DICT_GameStrings[LineSplit[2]] = Content; }
+                        if (LineSplit[1] == "STRING") { string Content = ""; int DefineIndex = 0; foreach (string Word in LineSplit) { if (DefineIndex < 3) { DefineIndex++; } else { Content += Word + " "; } } GLOBAL_DICT_GameStrings[LineSplit[2]] = Content; }
                         if (LineSplit[1] == "INT") { GLOBAL_DICT_GameInts[LineSplit[2]] = int.Parse(LineSplit[3]); }
                         if (LineSplit[1] == "BOOL") { GLOBAL_DICT_GameBools[LineSplit[2]] = bool.Parse(LineSplit[3]); }
                         continue;
