@@ -11,6 +11,6 @@ namespace pENGuin
         static IDictionary SoundPaths = new Dictionary<string, string>();
 
         public static void Register(string SoundName, string Path) { if (!SoundPaths.Contains(SoundName)) { SoundPaths[SoundName] = Path; } }
-        public static void Play(string SoundName) { if (SoundPaths.Contains(SoundName)) { if (File.Exists(SoundPaths[SoundName].ToString())) { SoundPlayer SOUND = new SoundPlayer(SoundPaths[SoundName].ToString()); SOUND.Play(); } } }
+        public static void Play(string SoundName) { if (SoundPaths.Contains(SoundName)) { if (File.Exists(SoundPaths[SoundName].ToString())) { new SoundPlayer(SoundPaths[SoundName].ToString()).Play(); } } }
     }
 }
